@@ -1726,8 +1726,9 @@ namespace GX_Force_Program_Loader
         }
 
         /// <summary>
-        /// Bytes per packet for the selected target. Sub falls back to half the ASCII size setting
-        /// because each byte is sent as two hex characters, e.g. 256 characters give 128 bytes.
+        /// Bytes per packet for the selected target. Sub takes half its ASCII size (the INI's, or
+        /// the setting's) because each byte is sent as two hex characters, e.g. 256 characters
+        /// give 128 bytes.
         /// </summary>
         private int getTransferDataSize()
         {
@@ -1741,11 +1742,12 @@ namespace GX_Force_Program_Loader
             }
             else
             {
-                if (!int.TryParse(this.m_INI["SUB", "TRANSFER_DATA_SIZE"], out _transferDataSize))
+                if (!int.TryParse(this.m_INI["SUB", "TRANSFER_ASCII_SIZE"], out _transferDataSize))
                 {
                     // rev1.21 ↑文字列転送なので、Main用定義を流用しない
-                    _transferDataSize = GX_Force_Program_Loader.Properties.Settings.Default.SUB_TRANSFER_ASCII_SIZE / 2;
+                    _transferDataSize = GX_Force_Program_Loader.Properties.Settings.Default.SUB_TRANSFER_ASCII_SIZE;
                 }
+                _transferDataSize /= 2;
             }
 
             return _transferDataSize;
