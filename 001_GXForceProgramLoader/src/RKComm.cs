@@ -154,11 +154,14 @@ namespace GX_Force_Program_Loader
                 try
                 {
                     byte[] _buffer = new byte[m_BufferSize];
-                    int _size = m_IrDA != null ? m_IrDA.Receive(_buffer)
-                        : m_Port.Read(_buffer, 0, Math.Min(m_Port.BytesToRead, _buffer.Length));
+                    int _size = m_IrDA != null ? m_IrDA.Receive(_buffer) : Math.Min(m_Port.BytesToRead, _buffer.Length);
                     if (_size == 0 || !m_IsReading)
                     {
                         continue;
+                    }
+                    if (m_IrDA == null)
+                    {
+                        _size = m_Port.Read(_buffer, 0, _size);
                     }
                     if (needLog)
                     {
