@@ -475,13 +475,15 @@ namespace GX_Force_Program_Loader
             bool boolComp = false;
             // Waits, pumping messages, until any reply to a command sent by the timer has been
             // handled and m_sndCmdType is back to cmd_non; Comm_OnComm's line-check branch, the
-            // wait loops, a port change and btnClose_Click reset it.
+            // wait loops, a port change and btnClose_Click reset it. After TIME_OUT_SEC the
+            // sequence goes on, and a target that no longer replies ends in its timeout.
             if (this.m_sndCmdType != RK_Cmd.cmd_non)
             {
+                DateTime _limitTime = DateTime.Now.AddSeconds(TIME_OUT_SEC);
                 do
                 {
                     Application.DoEvents();
-                } while (this.m_sndCmdType != RK_Cmd.cmd_non);
+                } while ((this.m_sndCmdType != RK_Cmd.cmd_non) && (_limitTime >= DateTime.Now));
             }
 
 
@@ -861,6 +863,15 @@ namespace GX_Force_Program_Loader
         private void Comm_OnComm(object sender, CommEventArgs e)
         {
             #region Receive Frame
+            // Bytes after the first EOT belong to the next frame, so the event is handled in two
+            // parts: up to that EOT, then the rest.
+            int _eot = e.ReceiveData.IndexOf(0x04);
+            if ((_eot >= 0) && (_eot < e.ReceiveData.Count - 1))
+            {
+                this.Comm_OnComm(sender, new CommEventArgs(e.ReceiveData.GetRange(0, _eot + 1)));
+                this.Comm_OnComm(sender, new CommEventArgs(e.ReceiveData.GetRange(_eot + 1, e.ReceiveData.Count - _eot - 1)));
+                return;
+            }
             bool isCompleted = false;
             foreach (byte _receive in e.ReceiveArray)
             {
@@ -877,8 +888,7 @@ namespace GX_Force_Program_Loader
                     {
                         m_RcvBuffer.Enqueue(_receive);
 
-                        // EOT ends the frame; the loop stops there, so later bytes in the same
-                        // event are not read.
+                        // EOT ends the frame; any bytes after it were split off above.
                         if (_receive == 0x04)
                         {
                             isCompleted = true;
@@ -1267,8 +1277,9 @@ namespace GX_Force_Program_Loader
                     this.checkCOM(sender, e);
                     break;
             }
-            // Keeps timer1 running after every tick; btnClose_Click is what stops it.
-            this.timer1.Enabled = true;
+            // Keeps timer1 running after every tick unless btnClose_Click, which hands over to
+            // timer2's port polling, stopped it, e.g. through checkCOM.
+            this.timer1.Enabled = !this.timer2.Enabled;
         }
 
         /// <summary>

@@ -293,14 +293,13 @@ namespace Mot2Bin
 									{
 										sFlg = true;
 									}
-									BotAddrInUserApp = tmpAddr;
+									//データの最終アドレスの次のアドレスを取得するためにレコードのデータバイト数を足す
+									BotAddrInUserApp = tmpAddr + (UInt64)(Convert.ToInt32(sLine.Substring(2, 2), 16) - dfilter - 1);
 								}
 								else
 								{
 									if (sFlg)
 									{
-										//データの最終アドレスの次のアドレスを取得するために16を足す
-										BotAddrInUserApp += 16;
 										break;
 									}
 								}
@@ -337,7 +336,7 @@ namespace Mot2Bin
 			MemoryTop = top & ~0x1u;
 			MemoryBottom = bottom;
 
-			UInt64 size = MemoryBottom - MemoryTop;
+			UInt64 size = MemoryBottom - MemoryTop + 1;
 
 			MemoryBuffer = new byte[size];
 			DataTop = MemoryBottom;

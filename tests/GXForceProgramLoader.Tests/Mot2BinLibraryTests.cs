@@ -116,6 +116,10 @@ namespace GXForceProgramLoader.Tests
             Assert.Equal(expected, library.GetChkSumValue());
             Assert.Equal(expected, library.GetSumValue(0x1000, 0x1010, 0x1000));
             Assert.Equal((ushort)(0xFF - 0x00 + 0xFF - 0x10), library.GetSumValue(0x1000, 0x1002, 0x1000));
+
+            // A record whose last byte lies on the bottom address.
+            library.Analyze(Mot(MotWriter.Record("S1", 0x1008, new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 })), 0x1000, 0x100F, 16, true);
+            Assert.Equal(new byte[] { 1, 2, 3, 4, 5, 6, 7, 8 }, library.Read(8));
         }
 
         [Fact]
@@ -139,10 +143,14 @@ namespace GXForceProgramLoader.Tests
             byte[] sixteen = MotWriter.Pattern(16);
             string path = Mot(MotWriter.Record("S2", 0x0F00, sixteen),
                               MotWriter.Record("S2", 0x1000, sixteen),
-                              MotWriter.Record("S2", 0x1010, sixteen),
+                              MotWriter.Record("S2", 0x1010, MotWriter.Pattern(5)),
                               MotWriter.Record("S2", 0xFFF0, sixteen));
 
-            Assert.Equal(0x1020UL, new Mot2BinLibrary().GetBottomAddrInUserApp(path, 0x1000, 0x1FFF));
+            Assert.Equal(0x1015UL, new Mot2BinLibrary().GetBottomAddrInUserApp(path, 0x1000, 0x1FFF));
+
+            // The last record in the range is the file's last data record.
+            path = Mot(MotWriter.Record("S2", 0x1000, sixteen), MotWriter.Record("S2", 0x1010, MotWriter.Pattern(5)));
+            Assert.Equal(0x1015UL, new Mot2BinLibrary().GetBottomAddrInUserApp(path, 0x1000, 0x1FFF));
         }
     }
 }
