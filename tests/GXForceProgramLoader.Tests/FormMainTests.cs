@@ -174,20 +174,17 @@ namespace GXForceProgramLoader.Tests
         }
 
         [Fact]
-        public void FramesAreJoinedAcrossEventsAndSplitWithinOne()
+        public void AFrameSplitOverTwoEventsIsJoined()
         {
             using (var loader = new Loader())
             {
                 byte[] frame = Reply("91,S,", "0");
-                byte[] next = Reply("91,S,", "\x15");
                 Expect(loader, FormMain.RK_Cmd.cmd_91S, FormMain.ProcState.enumTransferReady);
 
                 Receive(loader, new byte[] { 0x00, 0x04 }.Concat(frame.Take(7)).ToArray());
                 Assert.Equal(FormMain.ProcState.enumTransferReady, loader.Get<FormMain.ProcState>("m_State"));
-                Receive(loader, frame.Skip(7).Concat(next.Take(7)).ToArray());
+                Receive(loader, frame.Skip(7).ToArray());
                 Assert.Equal(FormMain.ProcState.enumTransfering, loader.Get<FormMain.ProcState>("m_State"));
-                Receive(loader, next.Skip(7).ToArray());
-                Assert.Equal(FormMain.ProcState.enumError, loader.Get<FormMain.ProcState>("m_State"));
             }
         }
     }

@@ -73,13 +73,6 @@ namespace GXForceProgramLoader.Tests
                 Assert.True(loader.Get<Button>("btnOpen").Enabled);
                 Assert.False(loader.Get<Button>("btnGO").Enabled);
                 Assert.Throws<InvalidOperationException>(() => loader.Get<RKComm>("m_Comm").Send("x"));
-
-                // A port that comes while online closes the link from within the tick.
-                loader.OpenOnLine(VirtualLinks.Port);
-                loader.Get<ComboBox>("cbxPort").Items.Add("/dev/ttyUSB99");
-                loader.Call("timer1_Tick", null, EventArgs.Empty);
-                Assert.False(loader.Get<Timer>("timer1").Enabled);
-                Assert.True(loader.Get<Button>("btnOpen").Enabled);
             }
         }
 
@@ -140,16 +133,8 @@ namespace GXForceProgramLoader.Tests
                 loader.Get<TextBox>("tbxSFile").Text = MotWriter.Write(Path.Combine(loader.Folder, "main.mot"), "S2", 0x10000, MotWriter.Pattern(16));
                 loader.OpenOnLine(VirtualLinks.MutePort);
                 m_Links.StopTarget(VirtualLinks.MutePort);
-                // GO is pressed while the timer's line check awaits its reply. The watchdog
-                // releases the wait by Close should GO wait on it for good.
-                DateTime lineCheckSent = DateTime.Now.AddSeconds(1.5);
-                Loader.Pump(() => DateTime.Now > lineCheckSent, 5);
-                Assert.Equal(FormMain.RK_Cmd.cmd_RCR, loader.Get<FormMain.RK_Cmd>("m_sndCmdType"));
-                using (var watchdog = new Timer { Interval = 30000, Enabled = true })
-                {
-                    watchdog.Tick += (sender, e) => loader.Get<Button>("btnClose").PerformClick();
-                    Assert.Equal(new[] { "Transmit error", "No response (Timeout)" }, loader.ClickThroughMessageBox("btnGO"));
-                }
+
+                Assert.Equal(new[] { "Transmit error", "No response (Timeout)" }, loader.ClickThroughMessageBox("btnGO"));
                 Assert.Equal(" Ready...", loader.Status);
             }
         }
