@@ -6,7 +6,7 @@
 set -eu
 root=$(cd "$(dirname "$0")" && pwd)
 out=${TARGET_OUTPUT:-/tmp/gxforce-target}
-model=$(sed -n '/"MODEL_NAME"/{n;s/.*>\(.*\)<.*/\1/p}' "$root/001_GXForceProgramLoader/Properties/Settings.settings")
+model=$(sed -n '/"MODEL_NAME"/{n;s/.*>\(.*\)<.*/\1/p}' "$root/GXForceProgramLoader/Properties/Settings.settings")
 loader_args=()
 target_args=()
 for arg in "$@"; do
@@ -24,5 +24,5 @@ while [ ! -e "$out/target.pty" ]; do sleep 0.1; done
 mono "$root/stubs/TargetStandIn/bin/Debug/net48/TargetStandIn.exe" "$out/target.pty" "$model" "$out" "${target_args[@]}" &
 target_pid=$!
 
-cd "$root/001_GXForceProgramLoader/bin/Debug/net48"
+cd "$root/GXForceProgramLoader/bin/Debug/net48"
 LD_PRELOAD="$root/stubs/libptyioctl.so" MONO_IOMAP=all mono GXForceProgramLoader.exe "${loader_args[@]}"
