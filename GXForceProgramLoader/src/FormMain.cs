@@ -684,12 +684,12 @@ namespace GX_Force_Program_Loader
                 // from STX through ETX, then EOT. With a 256-byte Main payload ETX sits at index
                 // 275, the checksum at 276-277 and EOT at 278.
                 int _fotterIndex = packetSize;
-                this.m_cmdArray[_fotterIndex++] = (Byte)0x03;
+                this.m_cmdArray[_fotterIndex++] = BaseComm.bETX;
                 // Passing the index after ETX as the count makes the sum cover index 0 through the
                 // ETX, and that same index is where the checksum text is written.
                 CalculateSum(ref m_cmdArray, _fotterIndex, _fotterIndex);
                 _fotterIndex += 2;
-                this.m_cmdArray[_fotterIndex] = (Byte)0x04;
+                this.m_cmdArray[_fotterIndex] = BaseComm.bEOT;
 
                 // Data packets are logged only with /LOG; this replaces any flag set by /DE until
                 // it is set again after the transfer.
@@ -865,7 +865,7 @@ namespace GX_Force_Program_Loader
             #region Receive Frame
             // Bytes after the first EOT belong to the next frame, so the event is handled in two
             // parts: up to that EOT, then the rest.
-            int _eot = e.ReceiveData.IndexOf(0x04);
+            int _eot = e.ReceiveData.IndexOf(BaseComm.bEOT);
             if ((_eot >= 0) && (_eot < e.ReceiveData.Count - 1))
             {
                 this.Comm_OnComm(sender, new CommEventArgs(e.ReceiveData.GetRange(0, _eot + 1)));
@@ -879,7 +879,7 @@ namespace GX_Force_Program_Loader
                     // Bytes before an STX are discarded while no frame is in progress.
                     if (this.m_RcvBuffer.Count == 0)
                     {
-                        if (_receive == 0x02)
+                        if (_receive == BaseComm.bSTX)
                         {
                             this.m_RcvBuffer.Enqueue(_receive);
                         }
@@ -889,7 +889,7 @@ namespace GX_Force_Program_Loader
                         m_RcvBuffer.Enqueue(_receive);
 
                         // EOT ends the frame; any bytes after it were split off above.
-                        if (_receive == 0x04)
+                        if (_receive == BaseComm.bEOT)
                         {
                             isCompleted = true;
                             break;
@@ -944,7 +944,7 @@ namespace GX_Force_Program_Loader
                 {
                     // Over TCP/IP a reply without the model name but with NAK status still ends in
                     // enumConnected and clears the pending command.
-                    if (CommType.TcpIp == m_Comm.CommuType && _caputureCmd[PC_DATA_POS] == 0x15)
+                    if (CommType.TcpIp == m_Comm.CommuType && _caputureCmd[PC_DATA_POS] == BaseComm.bNAK)
                     {
                         if ((this.m_State != ProcState.enumOnLine) && (this.m_en))
                         {
@@ -964,7 +964,7 @@ namespace GX_Force_Program_Loader
             {
                 // Permission reply: any of these three status bytes puts the link online and
                 // enables GO; any other value stops at enumENStop, where GO stays disabled.
-                if ((_caputureCmd[PC_DATA_POS] == 0x0C) || (_caputureCmd[PC_DATA_POS] == 0x15) || (_caputureCmd[PC_DATA_POS] == 0x30))
+                if ((_caputureCmd[PC_DATA_POS] == 0x0C) || (_caputureCmd[PC_DATA_POS] == BaseComm.bNAK) || (_caputureCmd[PC_DATA_POS] == 0x30))
                 {
                     this.m_State = ProcState.enumOnLine;
                     this.m_sndCmdType = RK_Cmd.cmd_non;
@@ -977,7 +977,7 @@ namespace GX_Force_Program_Loader
             }
             else if (_rcvData.Contains(RK_Comm_List[(int)RK_Cmd.cmd_W0R]))
             {
-                if (_caputureCmd[PC_DATA_POS] != 0x15)
+                if (_caputureCmd[PC_DATA_POS] != BaseComm.bNAK)
                 {
                     // The status byte is an ASCII digit; subtracting '0' gives the Mode_Type
                     // value, so '0' is normal and '1' update mode, and any other digit is an
@@ -1006,7 +1006,7 @@ namespace GX_Force_Program_Loader
             {
                 // Sub mode query or set reply: the same digit decoding as W0,R, and it also
                 // releases WaitRespons, which the Sub sequence uses after W8,W and its re-check.
-                if (_caputureCmd[PC_DATA_POS] != 0x15)
+                if (_caputureCmd[PC_DATA_POS] != BaseComm.bNAK)
                 {
                     int _nMode = _caputureCmd[PC_DATA_POS] - 0x30;
 
@@ -1034,7 +1034,7 @@ namespace GX_Force_Program_Loader
             {
                 // Transfer-start reply for Main or Sub: any status but NAK reaches
                 // enumTransfering, which ActBeforeTransfer_FwUpdateData waits for.
-                if (_caputureCmd[PC_DATA_POS] == 0x15)
+                if (_caputureCmd[PC_DATA_POS] == BaseComm.bNAK)
                 {
                     this.m_State = ProcState.enumError;
                 }
@@ -1064,7 +1064,7 @@ namespace GX_Force_Program_Loader
             {
                 // Switch-info write reply: NAK is an error, anything else enumTransfering, and the
                 // reply flag is set in both cases.
-                if (_caputureCmd[PC_DATA_POS] == 0x15)
+                if (_caputureCmd[PC_DATA_POS] == BaseComm.bNAK)
                 {
                     this.m_State = ProcState.enumError;
                 }
@@ -1075,7 +1075,7 @@ namespace GX_Force_Program_Loader
 
                 this.m_IsRevRes_FwUpdateCmd = true;
             }
-            else if (_caputureCmd[PC_DATA_POS] == 0x15)
+            else if (_caputureCmd[PC_DATA_POS] == BaseComm.bNAK)
             {
                 // Any other accepted reply with NAK status only sets enumError, leaving
                 // WaitRespons to time out.
@@ -1325,7 +1325,7 @@ namespace GX_Force_Program_Loader
             // Header is STX, a two-character address, the channel "00" and the command code, e.g.
             // STX "00" "00" "92,W," for Main or STX "01" "00" "94,W," for Sub, 10 characters in
             // all; lblSndData shows the code of every header built.
-            strCmdData = ((char)0x02).ToString();
+            strCmdData = BaseComm.cSTX.ToString();
             switch (cmdType)
             {
                 case RK_Cmd.cmd_RCR:
@@ -1348,9 +1348,9 @@ namespace GX_Force_Program_Loader
         public void SetFooter(ref string strCmdData)
         {
             // The checksum covers everything from STX through this ETX.
-            strCmdData += ((char)0x03).ToString();
+            strCmdData += BaseComm.cETX.ToString();
             strCmdData += this.CalculateSum(strCmdData);
-            strCmdData += ((char)0x04).ToString();
+            strCmdData += BaseComm.cEOT.ToString();
         }
 
         /* ****************************************************** */
