@@ -229,7 +229,7 @@ namespace GX_Force_Program_Loader
         /// <summary>
         /// Serial settings read by initComm and passed to RKComm in CommOpen.
         /// </summary>
-        private int m_BandRate;
+        private int m_BaudRate;
         private int m_CycleTime;
 
         public FormMain()
@@ -683,13 +683,13 @@ namespace GX_Force_Program_Loader
                 // The footer follows the payload: ETX, two checksum characters over every byte
                 // from STX through ETX, then EOT. With a 256-byte Main payload ETX sits at index
                 // 275, the checksum at 276-277 and EOT at 278.
-                int _fotterIndex = packetSize;
-                this.m_cmdArray[_fotterIndex++] = BaseComm.bETX;
+                int _footerIndex = packetSize;
+                this.m_cmdArray[_footerIndex++] = BaseComm.bETX;
                 // Passing the index after ETX as the count makes the sum cover index 0 through the
                 // ETX, and that same index is where the checksum text is written.
-                CalculateSum(ref m_cmdArray, _fotterIndex, _fotterIndex);
-                _fotterIndex += 2;
-                this.m_cmdArray[_fotterIndex] = BaseComm.bEOT;
+                CalculateSum(ref m_cmdArray, _footerIndex, _footerIndex);
+                _footerIndex += 2;
+                this.m_cmdArray[_footerIndex] = BaseComm.bEOT;
 
                 // Data packets are logged only with /LOG; this replaces any flag set by /DE until
                 // it is set again after the transfer.
@@ -907,12 +907,12 @@ namespace GX_Force_Program_Loader
             }
             #endregion
 
-            Byte[] _caputureCmd = new Byte[m_RcvBuffer.Count];
-            this.m_RcvBuffer.CopyTo(_caputureCmd, 0);
+            Byte[] _captureCmd = new Byte[m_RcvBuffer.Count];
+            this.m_RcvBuffer.CopyTo(_captureCmd, 0);
 
-            // Text starts after the STX; byte offsets in _caputureCmd keep the STX at index 0, so
+            // Text starts after the STX; byte offsets in _captureCmd keep the STX at index 0, so
             // the status byte stays at PC_DATA_POS.
-            string _rcvData = Encoding.ASCII.GetString(_caputureCmd, 1, m_RcvBuffer.Count - 1);
+            string _rcvData = Encoding.ASCII.GetString(_captureCmd, 1, m_RcvBuffer.Count - 1);
 
             // Only replies containing the code of the command last sent are handled; others are
             // dropped, and with nothing pending only "FF,F," would match.
@@ -944,7 +944,7 @@ namespace GX_Force_Program_Loader
                 {
                     // Over TCP/IP a reply without the model name but with NAK status still ends in
                     // enumConnected and clears the pending command.
-                    if (CommType.TcpIp == m_Comm.CommuType && _caputureCmd[PC_DATA_POS] == BaseComm.bNAK)
+                    if (CommType.TcpIp == m_Comm.CommuType && _captureCmd[PC_DATA_POS] == BaseComm.bNAK)
                     {
                         if ((this.m_State != ProcState.enumOnLine) && (this.m_en))
                         {
@@ -964,7 +964,7 @@ namespace GX_Force_Program_Loader
             {
                 // Permission reply: any of these three status bytes puts the link online and
                 // enables GO; any other value stops at enumENStop, where GO stays disabled.
-                if ((_caputureCmd[PC_DATA_POS] == 0x0C) || (_caputureCmd[PC_DATA_POS] == BaseComm.bNAK) || (_caputureCmd[PC_DATA_POS] == 0x30))
+                if ((_captureCmd[PC_DATA_POS] == 0x0C) || (_captureCmd[PC_DATA_POS] == BaseComm.bNAK) || (_captureCmd[PC_DATA_POS] == 0x30))
                 {
                     this.m_State = ProcState.enumOnLine;
                     this.m_sndCmdType = RK_Cmd.cmd_non;
@@ -977,12 +977,12 @@ namespace GX_Force_Program_Loader
             }
             else if (_rcvData.Contains(RK_Comm_List[(int)RK_Cmd.cmd_W0R]))
             {
-                if (_caputureCmd[PC_DATA_POS] != BaseComm.bNAK)
+                if (_captureCmd[PC_DATA_POS] != BaseComm.bNAK)
                 {
                     // The status byte is an ASCII digit; subtracting '0' gives the Mode_Type
                     // value, so '0' is normal and '1' update mode, and any other digit is an
                     // error.
-                    int _nMode = _caputureCmd[PC_DATA_POS] - 0x30;
+                    int _nMode = _captureCmd[PC_DATA_POS] - 0x30;
 
                     switch (_nMode)
                     {
@@ -1006,9 +1006,9 @@ namespace GX_Force_Program_Loader
             {
                 // Sub mode query or set reply: the same digit decoding as W0,R, and it also
                 // releases WaitRespons, which the Sub sequence uses after W8,W and its re-check.
-                if (_caputureCmd[PC_DATA_POS] != BaseComm.bNAK)
+                if (_captureCmd[PC_DATA_POS] != BaseComm.bNAK)
                 {
-                    int _nMode = _caputureCmd[PC_DATA_POS] - 0x30;
+                    int _nMode = _captureCmd[PC_DATA_POS] - 0x30;
 
                     switch (_nMode)
                     {
@@ -1034,7 +1034,7 @@ namespace GX_Force_Program_Loader
             {
                 // Transfer-start reply for Main or Sub: any status but NAK reaches
                 // enumTransfering, which ActBeforeTransfer_FwUpdateData waits for.
-                if (_caputureCmd[PC_DATA_POS] == BaseComm.bNAK)
+                if (_captureCmd[PC_DATA_POS] == BaseComm.bNAK)
                 {
                     this.m_State = ProcState.enumError;
                 }
@@ -1064,7 +1064,7 @@ namespace GX_Force_Program_Loader
             {
                 // Switch-info write reply: NAK is an error, anything else enumTransfering, and the
                 // reply flag is set in both cases.
-                if (_caputureCmd[PC_DATA_POS] == BaseComm.bNAK)
+                if (_captureCmd[PC_DATA_POS] == BaseComm.bNAK)
                 {
                     this.m_State = ProcState.enumError;
                 }
@@ -1075,7 +1075,7 @@ namespace GX_Force_Program_Loader
 
                 this.m_IsRevRes_FwUpdateCmd = true;
             }
-            else if (_caputureCmd[PC_DATA_POS] == BaseComm.bNAK)
+            else if (_captureCmd[PC_DATA_POS] == BaseComm.bNAK)
             {
                 // Any other accepted reply with NAK status only sets enumError, leaving
                 // WaitRespons to time out.
@@ -1639,9 +1639,9 @@ namespace GX_Force_Program_Loader
                 this.m_strCommType = GX_Force_Program_Loader.Properties.Settings.Default.COMM_METHOD;
             }
 
-            if (!int.TryParse(this.m_INI["COMM", "BAUD_RATE"], out this.m_BandRate))
+            if (!int.TryParse(this.m_INI["COMM", "BAUD_RATE"], out this.m_BaudRate))
             {
-                this.m_BandRate = GX_Force_Program_Loader.Properties.Settings.Default.COMM_BAUDRATE;
+                this.m_BaudRate = GX_Force_Program_Loader.Properties.Settings.Default.COMM_BAUDRATE;
             }
 
             if (!int.TryParse(this.m_INI["COMM", "CYCLE_TIME"], out this.m_CycleTime))
@@ -1788,7 +1788,7 @@ namespace GX_Force_Program_Loader
             // default IP address and TCP port; the handlers are attached before Open so its events
             // reach them.
             this.m_Comm = new RKComm(this.m_strCommType, TRANSFER_DATA_MAX
-              , strPortName, m_BandRate, m_CycleTime, m_strInitIpAddr, m_InitTcpPort);
+              , strPortName, m_BaudRate, m_CycleTime, m_strInitIpAddr, m_InitTcpPort);
 
             this.m_Comm.OnConnect += new EventHandler<CommEventArgs>(this.Comm_OnConnect);
             this.m_Comm.OnCannotConnect += new EventHandler<CommEventArgs>(this.Comm_OnCannotConnect);

@@ -260,7 +260,7 @@ namespace Mot2Bin
 			using (StreamReader sr = new StreamReader(path))
 			{
 				string sLine;
-				bool sFlg = false;
+				bool isDataOut = false;
 				while ((sLine = sr.ReadLine()) != null)
 				{
 
@@ -269,36 +269,36 @@ namespace Mot2Bin
 					{
 						try
 						{
-							int dfilter = 0;
+							int addrsize = 0;
 							string linetype = sLine.Substring(0, 2);
 
 							switch (linetype)
 							{
 								case "S1":
-									dfilter = 2;
+									addrsize = 2;
 									break;
 								case "S2":
-									dfilter = 3;
+									addrsize = 3;
 									break;
 								case "S3":
-									dfilter = 4;
+									addrsize = 4;
 									break;
 							}
-							if (dfilter != 0)
+							if (addrsize != 0)
 							{
-								UInt64 tmpAddr = Convert.ToUInt32(sLine.Substring(4, dfilter * 2), 16);
+								UInt64 tmpAddr = Convert.ToUInt32(sLine.Substring(4, addrsize * 2), 16);
 								if (top <= tmpAddr && tmpAddr <= bottom)
 								{
-									if (!sFlg)
+									if (!isDataOut)
 									{
-										sFlg = true;
+										isDataOut = true;
 									}
 									//データの最終アドレスの次のアドレスを取得するためにレコードのデータバイト数を足す
-									BotAddrInUserApp = tmpAddr + (UInt64)(Convert.ToInt32(sLine.Substring(2, 2), 16) - dfilter - 1);
+									BotAddrInUserApp = tmpAddr + (UInt64)(Convert.ToInt32(sLine.Substring(2, 2), 16) - addrsize - 1);
 								}
 								else
 								{
-									if (sFlg)
+									if (isDataOut)
 									{
 										break;
 									}
@@ -361,14 +361,14 @@ namespace Mot2Bin
 					{
 						try
 						{
-							int dfilter = 0;
+							int addrsize = 0;
 
 							string linetype = sLine.Substring(0, 2);
 							switch (linetype)
 							{
 								case "S1":
-									dfilter = 2;
-									tmpAddr = Convert.ToUInt32(sLine.Substring(4, dfilter * 2), 16);
+									addrsize = 2;
+									tmpAddr = Convert.ToUInt32(sLine.Substring(4, addrsize * 2), 16);
 									if ((top > tmpAddr) || (tmpAddr >= bottom))
 									{
 										if (isDataOut)
@@ -384,11 +384,11 @@ namespace Mot2Bin
 											isDataOut = true;
 										}
 									}
-									DecodeDataRecord(sLine, dfilter);
+									DecodeDataRecord(sLine, addrsize);
 									break;
 								case "S2":
-									dfilter = 3;
-									tmpAddr = Convert.ToUInt32(sLine.Substring(4, dfilter * 2), 16);
+									addrsize = 3;
+									tmpAddr = Convert.ToUInt32(sLine.Substring(4, addrsize * 2), 16);
 									if ((top > tmpAddr) || (tmpAddr >= bottom))
 									{
 										if (isDataOut)
@@ -404,11 +404,11 @@ namespace Mot2Bin
 											isDataOut = true;
 										}
 									}
-									DecodeDataRecord(sLine, dfilter);
+									DecodeDataRecord(sLine, addrsize);
 									break;
 								case "S3":
-									dfilter = 4;
-									tmpAddr = Convert.ToUInt32(sLine.Substring(4, dfilter * 2), 16);
+									addrsize = 4;
+									tmpAddr = Convert.ToUInt32(sLine.Substring(4, addrsize * 2), 16);
 									if ((top > tmpAddr) || (tmpAddr >= bottom))
 									{
 										if (isDataOut)
@@ -424,7 +424,7 @@ namespace Mot2Bin
 											isDataOut = true;
 										}
 									}
-									DecodeDataRecord(sLine, dfilter);
+									DecodeDataRecord(sLine, addrsize);
 									break;
 								default:
 									break;
