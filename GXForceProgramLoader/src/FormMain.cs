@@ -236,8 +236,7 @@ namespace GX_Force_Program_Loader
         {
             // Scans the command line before the form is built; only /NOEN is handled here, the
             // other switches in FormMain_Load.
-            string[] _cmdArg = Environment.GetCommandLineArgs();
-            foreach (string _arg in _cmdArg)
+            foreach (string _arg in Environment.GetCommandLineArgs())
             {
                 if (_arg.ToUpper() == "/NOEN")
                 {
@@ -313,8 +312,7 @@ namespace GX_Force_Program_Loader
         {
             // /DE enables communication logging and /LOG per-packet logging; arguments are
             // compared case-insensitively.
-            string[] _cmdArg = Environment.GetCommandLineArgs();
-            foreach (string _arg in _cmdArg)
+            foreach (string _arg in Environment.GetCommandLineArgs())
             {
                 if ("/DE" == _arg.ToUpper())
                 {
@@ -532,11 +530,10 @@ namespace GX_Force_Program_Loader
                 }
                 else
                 {
-                    ulong _addrMot, _break, _break2;
-                    _addrMot = this.getTopAddress();
-                    _break = this.getBreakAddress();
-                    _break2 = this.getTopAddress(); /* osは先頭アドレスから送信する */
-                    this.Transfer_FwUpdateData(this.tbxSFile.Text.Trim(), _addrMot, _break, _break2);
+                    _topAddress = this.getTopAddress();
+                    _breakAddress = this.getBreakAddress();
+                    _basicAddress = this.getTopAddress(); /* osは先頭アドレスから送信する */
+                    this.Transfer_FwUpdateData(this.tbxSFile.Text.Trim(), _topAddress, _breakAddress, _basicAddress);
                 }
 
                 if (m_option)
@@ -643,7 +640,7 @@ namespace GX_Force_Program_Loader
             }
 
             int packetSize;
-            Byte[] _getBytes = new Byte[_transferDataSize];
+            Byte[] _getBytes;
 
             while (!rom.EndOfData())
             {
@@ -777,10 +774,9 @@ namespace GX_Force_Program_Loader
         public string CalculateSum(string calStr)
         {
             int _sum = 0;
-            char[] _str = calStr.ToCharArray();
-            foreach (char _c in _str)
+            foreach (char _c in calStr)
             {
-                _sum += (int)_c;
+                _sum += _c;
             }
             string _cs = string.Format("{0,4:X}", (-_sum));
             _cs = _cs.Substring(_cs.Length - 2, 2).PadLeft(2, '0');
@@ -1047,9 +1043,10 @@ namespace GX_Force_Program_Loader
             {
                 //rev.1.14 更新--ここから
                 if (_rcvData.Contains(GX_Force_Program_Loader.Properties.Settings.Default.MAIN_BREAK_ADDRESS))
+                {
                     this.m_State = ProcState.enumTransfering;
-                    else/* rev1.19→送られてきたアドレスが対象でない場合[AR13 2967行]　*/
-
+                }
+                else/* rev1.19→送られてきたアドレスが対象でない場合[AR13 2967行]　*/
                 {
                     this.m_State = ProcState.enumError;
                 }
@@ -1716,8 +1713,7 @@ namespace GX_Force_Program_Loader
         /// </summary>
         private UInt64 getBaseAddress()
         {
-            UInt64 _address = Convert.ToUInt64(this.m_INI["MAIN", "BASE_ADDRESS"], 16);
-            return _address;
+            return Convert.ToUInt64(this.m_INI["MAIN", "BASE_ADDRESS"], 16);
         }
 
         private string getRkCmdAddr()
@@ -1732,8 +1728,7 @@ namespace GX_Force_Program_Loader
                 _cmdAddr = (int)RkCmdAddr.enumRkCmdAddr_Sub;
             }
             // E.g. Sub gives 1, so the field is "01".
-            string _strCmdAddr = "0" + _cmdAddr.ToString();
-            return _strCmdAddr;
+            return "0" + _cmdAddr.ToString();
         }
 
         /// <summary>
@@ -1962,7 +1957,7 @@ namespace GX_Force_Program_Loader
             if (_changed)
             {
                 // select a port other then selected.
-                this.cbxPort.Text = _selectedPort; ;
+                this.cbxPort.Text = _selectedPort;
             }
             else
             {
